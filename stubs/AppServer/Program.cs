@@ -1,0 +1,40 @@
+// Sustituto simple del servidor de aplicaciones, que es otro programa y aquí no existe: atiende el
+// contrato IKGnApplaWCF por net.tcp para que KGnAppla, el ejemplo y las pruebas puedan correr.
+using System;
+using System.ServiceModel;
+using System.Threading;
+using KGnApplaBD.ServiceReference;
+
+namespace AppServer
+{
+    /// <summary>
+    /// Programa del servidor sustituto.
+    /// </summary>
+    public static class Program
+    {
+        /// <summary>
+        /// Abre el servicio en la dirección que el cliente pasa a Set_Appserver.
+        /// </summary>
+        /// <param name="valueA">Dirección base (net.tcp://host:puerto/)</param>
+        /// <param name="valueB">Nombre del servicio bajo la dirección base</param>
+        /// <returns>El host abierto</returns>
+        public static ServiceHost Abrir(string valueA, string valueB)
+        {
+            var host = new ServiceHost(typeof(ServidorAplicaciones), new Uri(valueA));
+            host.AddServiceEndpoint(typeof(IKGnApplaWCF), new NetTcpBinding(SecurityMode.None), valueB);
+            host.Open();
+            return host;
+        }
+
+        /// <summary>
+        /// Argumentos: dirección base y nombre del servicio. Atiende hasta que se detiene el proceso.
+        /// </summary>
+        public static void Main(string[] args)
+        {
+            ServiceHost host = Abrir(args[0], args[1]);
+            Console.WriteLine("Escuchando en " + new Uri(new Uri(args[0]), args[1]));
+            Thread.Sleep(Timeout.Infinite);
+            host.Close();
+        }
+    }
+}

@@ -32,9 +32,8 @@ namespace AppServer
         public static void Main(string[] args)
         {
             ServiceHost host = Abrir(args[0], args[1]);
-            Console.WriteLine("Escuchando en " + new Uri(new Uri(args[0]), args[1]));
+            Console.WriteLine("Escuchando en " + host.Description.Endpoints[0].Address.Uri);
             Thread.Sleep(Timeout.Infinite);
-            host.Close();
         }
     }
 }

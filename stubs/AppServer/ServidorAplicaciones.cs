@@ -25,7 +25,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Registrar("ProgramLogin", new object[] { pDataIN });
+            Registrar("ProgramLogin", (object)pDataIN);
             string lStUsuario = Convert.ToString(pDataIN[0]);
             gBoSesion = lStUsuario != "" && Convert.ToString(pDataIN[1]) != "";
             pDataOUT = gBoSesion ? new object[] { lStUsuario } : new object[0];
@@ -154,7 +154,7 @@ namespace AppServer
         /// <summary>
         /// Imprime una línea con la operación y sus argumentos.
         /// </summary>
-        private static void Registrar(string pStOperacion, object[] pArgs)
+        private static void Registrar(string pStOperacion, params object[] pArgs)
         {
             Console.WriteLine(pStOperacion + "(" + string.Join(", ", pArgs.Select(Texto)) + ")");
         }

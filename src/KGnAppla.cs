@@ -124,9 +124,8 @@ namespace KGnApplaBD
             try
             {
                 var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lObjArrParams, ref OwnerData);
-                // Params is reset to an empty string after a successful call. Any parameter values
-                // the service returned through the ref array are not copied back to the caller.
-                Params = "";
+                // Parameter values the service returned through the ref array go back to the caller.
+                Params = lObjArrParams;
                 return result;
             }
             catch (FaultException faultEx)
@@ -137,14 +136,14 @@ namespace KGnApplaBD
             {
                 InicializaServer();                
                 var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lObjArrParams, ref OwnerData);
-                Params = "";
+                Params = lObjArrParams;
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
                 var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lObjArrParams, ref OwnerData);
-                Params = "";
+                Params = lObjArrParams;
                 return result;
             }
             catch (Exception ex)
@@ -332,13 +331,16 @@ namespace KGnApplaBD
         #region servidor de aplicaciones usando el servicio wcf
 
         /// <summary>
-        /// Creates a new channel every time it is called. The previous channel is neither closed
-        /// nor disposed here.
+        /// Creates a new channel every time it is called. The previous channel is aborted first,
+        /// which releases its connection and session.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null)
+                ((IClientChannel)com).Abort();
 
             var servicio = new ServiceWrapper<IKGnApplaWCF>(valueA, valueB);
             com = servicio.Channel;
@@ -346,9 +348,8 @@ namespace KGnApplaBD
 
         /// <summary>
         /// Rebuilds the channel and logs in again with the stored input before a retry. A login
-        /// result of 1 is treated as failure and raises the server's error text. A login that hits
-        /// a communication failure or timeout returns 0, so no exception is raised here and the
-        /// retried call proceeds.
+        /// result of 1, which a login that hits a communication failure or timeout also returns, is
+        /// treated as failure and raises the error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -377,17 +378,17 @@ namespace KGnApplaBD
             }
             catch (CommunicationException commEx)
             {
-                // A communication failure returns 0 with the message in p_txtError instead of
-                // throwing. Callers must check p_txtError as well as the return value.
+                // A communication failure returns 1 with the message in p_txtError instead of
+                // throwing.
                 p_data_out = 0;
                 p_txtError = commEx.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException midasEx)
             {
                 p_data_out = 0;
                 p_txtError = midasEx.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

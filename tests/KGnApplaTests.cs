@@ -116,7 +116,7 @@ namespace KGnApplaBD.Tests
 
                 Assert.Equal("E01 Ana\nE02 Luis\nE03 Ana María", Leer(lAppla, "Lectura", DBNull.Value, -1, out lIntRegistros, out lParams));
                 Assert.Equal(3, lIntRegistros);
-                Assert.Equal("", lParams);
+                Assert.Equal(new object[] { "" }, lParams);
                 Assert.Equal("E01 Ana\nE03 Ana María", Leer(lAppla, "Lectura", "Ana", -1, out lIntRegistros, out lParams));
                 Assert.Equal("E01 Ana", Leer(lAppla, "Lectura", DBNull.Value, 1, out lIntRegistros, out lParams));
                 Assert.Equal(1, lIntRegistros);

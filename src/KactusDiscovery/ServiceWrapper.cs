@@ -20,7 +20,7 @@ namespace KactusDiscovery
             // El contrato exige sesiones, que net.tcp da; el servidor no usa seguridad de transporte.
             var binding = new NetTcpBinding(SecurityMode.None);
             var address = new EndpointAddress(new Uri(new Uri(valueA), valueB));
-            Channel = new ChannelFactory<T>(binding, address).CreateChannel();
+            Channel = ChannelFactory<T>.CreateChannel(binding, address);
         }
 
         /// <summary>

@@ -189,11 +189,11 @@ namespace KGnApplaBD
                 var result = com.AS_DataRequest(ProviderName, lObjArrData);
                 return result;
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
                 // Unlike ApplyUpdates and GetRecords, a timeout here is not retried and is
                 // reported with the inactivity message.
-                throw new COMException(midasEx.GetType().FullName + Message);                
+                throw new COMException(timeoutEx.GetType().FullName + Message);                
             }
             catch (Exception ex)
             {
@@ -222,9 +222,9 @@ namespace KGnApplaBD
                 var result = com.AS_GetProviderNames();
                 return result;
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -255,9 +255,9 @@ namespace KGnApplaBD
                 var result = com.AS_GetParams(ProviderName, ref OwnerData);
                 return result;
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -285,9 +285,9 @@ namespace KGnApplaBD
                 var result = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
                 return result;
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -318,9 +318,9 @@ namespace KGnApplaBD
                 // with the WCF message.
                 throw new COMException(commEx.Message);
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -384,10 +384,10 @@ namespace KGnApplaBD
                 p_txtError = commEx.Message;
                 return 1;
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
                 p_data_out = 0;
-                p_txtError = midasEx.Message;
+                p_txtError = timeoutEx.Message;
                 return 1;
             }
             catch (Exception ex)
@@ -432,9 +432,9 @@ namespace KGnApplaBD
                 // failure is reported with the inactivity message.
                 throw new COMException(commEx.GetType().FullName + Message);
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -457,9 +457,9 @@ namespace KGnApplaBD
             {
                 throw new COMException(commEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + "  " + Message);
+                throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -481,9 +481,9 @@ namespace KGnApplaBD
             {
                 throw new COMException(commEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + "  " + Message);
+                throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -509,9 +509,9 @@ namespace KGnApplaBD
             {
                 throw new COMException(commEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + "  " + Message);
+                throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -537,9 +537,9 @@ namespace KGnApplaBD
             {
                 throw new COMException(commEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + "  " + Message);
+                throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -564,9 +564,9 @@ namespace KGnApplaBD
             {
                 throw new COMException(commEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException midasEx)
+            catch (TimeoutException timeoutEx)
             {
-                throw new COMException(midasEx.GetType().FullName + "  " + Message);
+                throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

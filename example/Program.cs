@@ -10,7 +10,7 @@ namespace Example
     public static class Program
     {
         /// <summary>
-        /// Argumentos: los dos valores de Set_Appserver, usuario, clave, proveedor y uno o más registros.
+        /// Argumentos: dirección base y nombre del servicio para Set_Appserver, usuario, clave, proveedor y uno o más registros.
         /// </summary>
         public static int Main(string[] args)
         {

@@ -17,11 +17,11 @@ namespace KGnApplaBD
         #region Sevidor de aplicaciones
 
         /// <summary>
-        /// Define los campos valueA y valueB de la conexion del servidor de aplicaciones
+        /// Define la dirección base y el nombre del servicio de la conexion del servidor de aplicaciones
         /// </summary>
-        /// <param name="valueA"> Campo valueA de la conexion del servidor de aplicaciones</param>
-        /// <param name="valueB"> Campo valueB de la conexion del servidor de aplicaciones</param>
-        void Set_Appserver(string valueA, string valueB);
+        /// <param name="pStDireccion">Dirección base del servidor de aplicaciones (net.tcp://host:puerto/)</param>
+        /// <param name="pStServicio">Nombre del servicio bajo la dirección base</param>
+        void Set_Appserver(string pStDireccion, string pStServicio);
 
         /// <summary>
         /// INICIAR SESIÓN. Ingresar Username y Password para ingresar a Kactus

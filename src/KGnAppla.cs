@@ -43,8 +43,8 @@ namespace KGnApplaBD
         /// <summary>
         /// Connection values from the last Set_Appserver call, reused when the channel is rebuilt.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_StDireccion;
+        private string g_StServicio;
 
         /// <summary>
         /// Guardar los registros modificados, agregados o eliminados en la base de datos que representa el servidor de aplicaciones.
@@ -334,15 +334,15 @@ namespace KGnApplaBD
         /// Creates a new channel every time it is called. The previous channel is aborted first,
         /// which releases its connection and session.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStDireccion, string pStServicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_StDireccion = pStDireccion;
+            g_StServicio = pStServicio;
 
             if (com != null)
                 ((IClientChannel)com).Abort();
 
-            var servicio = new ServiceWrapper<IKGnApplaWCF>(valueA, valueB);
+            var servicio = new ServiceWrapper<IKGnApplaWCF>(pStDireccion, pStServicio);
             com = servicio.Channel;
         }
 
@@ -353,7 +353,7 @@ namespace KGnApplaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_StDireccion, g_StServicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }

@@ -11,15 +11,15 @@ namespace KactusDiscovery
     public class ServiceWrapper<T>
     {
         /// <summary>
-        /// Crea el canal hacia el servicio valueB bajo la dirección base valueA.
+        /// Crea el canal hacia el servicio bajo la dirección base.
         /// </summary>
-        /// <param name="valueA">Dirección base del servidor de aplicaciones (net.tcp://host:puerto/)</param>
-        /// <param name="valueB">Nombre del servicio bajo la dirección base</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="pStDireccion">Dirección base del servidor de aplicaciones (net.tcp://host:puerto/)</param>
+        /// <param name="pStServicio">Nombre del servicio bajo la dirección base</param>
+        public ServiceWrapper(string pStDireccion, string pStServicio)
         {
             // El contrato exige sesiones, que net.tcp da; el servidor no usa seguridad de transporte.
             var binding = new NetTcpBinding(SecurityMode.None);
-            var address = new EndpointAddress(new Uri(new Uri(valueA), valueB));
+            var address = new EndpointAddress(new Uri(new Uri(pStDireccion), pStServicio));
             Channel = ChannelFactory<T>.CreateChannel(binding, address);
         }
 

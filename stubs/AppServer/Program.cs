@@ -15,13 +15,13 @@ namespace AppServer
         /// <summary>
         /// Abre el servicio en la dirección que el cliente pasa a Set_Appserver.
         /// </summary>
-        /// <param name="valueA">Dirección base (net.tcp://host:puerto/)</param>
-        /// <param name="valueB">Nombre del servicio bajo la dirección base</param>
+        /// <param name="pStDireccion">Dirección base (net.tcp://host:puerto/)</param>
+        /// <param name="pStServicio">Nombre del servicio bajo la dirección base</param>
         /// <returns>El host abierto</returns>
-        public static ServiceHost Abrir(string valueA, string valueB)
+        public static ServiceHost Abrir(string pStDireccion, string pStServicio)
         {
-            var host = new ServiceHost(typeof(ServidorAplicaciones), new Uri(valueA));
-            host.AddServiceEndpoint(typeof(IKGnApplaWCF), new NetTcpBinding(SecurityMode.None), valueB);
+            var host = new ServiceHost(typeof(ServidorAplicaciones), new Uri(pStDireccion));
+            host.AddServiceEndpoint(typeof(IKGnApplaWCF), new NetTcpBinding(SecurityMode.None), pStServicio);
             host.Open();
             return host;
         }

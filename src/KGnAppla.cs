@@ -61,8 +61,7 @@ namespace KGnApplaBD
             {
                 // A null result becomes DBNull.Value so that the COM caller receives a variant
                 // value instead of an empty reference.
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return result ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (FaultException faultEx)
             {
@@ -73,14 +72,12 @@ namespace KGnApplaBD
                 // The retry runs outside the try block, so a second failure here reaches the
                 // caller as a raw WCF exception and is not wrapped in a COMException.
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return result ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return result ?? DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? DBNull.Value;
             }
             catch (Exception ex)
             {
@@ -113,7 +110,7 @@ namespace KGnApplaBD
             // The service expects object[]. A scalar or the empty-string placeholder is wrapped as
             // a one-element array, for example "" becomes { "" }.
             object[] lObjArrParams;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 lObjArrParams = (object[])Params;
             else
             {
@@ -167,7 +164,7 @@ namespace KGnApplaBD
             // that exception is thrown before the try block, so it is not wrapped in a
             // COMException.
             if (!(Data is System.DBNull))
-                lObjArrData = ((object[])(Data));
+                lObjArrData = (object[])Data;
             else
             {
                 lObjArrData = new object[1];
@@ -176,8 +173,7 @@ namespace KGnApplaBD
 
             try
             {
-                var result = com.AS_DataRequest(ProviderName, lObjArrData);
-                return result;
+                return com.AS_DataRequest(ProviderName, lObjArrData);
             }
             catch (FaultException faultEx)
             {
@@ -186,8 +182,7 @@ namespace KGnApplaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_DataRequest(ProviderName, lObjArrData);
-                return result;
+                return com.AS_DataRequest(ProviderName, lObjArrData);
             }
             catch (TimeoutException timeoutEx)
             {
@@ -209,8 +204,7 @@ namespace KGnApplaBD
         {            
             try
             {
-                var result = com.AS_GetProviderNames();
-                return result;
+                return com.AS_GetProviderNames();
             }
             catch (FaultException faultEx)
             {
@@ -219,8 +213,7 @@ namespace KGnApplaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_GetProviderNames();
-                return result;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException timeoutEx)
             {
@@ -242,8 +235,7 @@ namespace KGnApplaBD
         {                      
             try
             {
-                var result = com.AS_GetParams(ProviderName, ref OwnerData);
-                return result;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException faultEx)
             {
@@ -252,8 +244,7 @@ namespace KGnApplaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_GetParams(ProviderName, ref OwnerData);
-                return result;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException timeoutEx)
             {
@@ -272,8 +263,7 @@ namespace KGnApplaBD
         {            
             try
             {
-                var result = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return result;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException faultEx)
             {
@@ -282,8 +272,7 @@ namespace KGnApplaBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var result = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return result;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException timeoutEx)
             {
@@ -342,8 +331,7 @@ namespace KGnApplaBD
             if (com != null)
                 ((IClientChannel)com).Abort();
 
-            var servicio = new ServiceWrapper<IKGnApplaWCF>(pStDireccion, pStServicio);
-            com = servicio.Channel;
+            com = new ServiceWrapper<IKGnApplaWCF>(pStDireccion, pStServicio).Channel;
         }
 
         /// <summary>
